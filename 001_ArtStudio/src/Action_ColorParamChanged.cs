@@ -6,6 +6,12 @@ namespace ArtStudio
 {
     public class Action_ColorParamChanged : Action_NumericParamChanged
     {
+        public Action_ColorParamChanged(UndoRedoManager Manager, int iLayerIndex, int iParamIndex, string ParamName,
+                                        sVector4 OldValue, sVector4 NewValue)
+            : base(Manager, iLayerIndex, iParamIndex, ParamName, OldValue, NewValue)
+        {
+        }
+
         /// <summary>
         /// Stored vectors keep alpha in w and red, green and blue in x, y and z, each in 0..1; for
         /// example w 1.0 and x 0.5 give alpha 255 and red 127.

@@ -13,6 +13,29 @@ namespace ArtStudio
         protected int m_OldPosition = 0;
         protected int m_NewPosition = 0;
 
+        /// <summary>
+        /// The layer is moved when the action is registered.
+        /// </summary>
+        public Action_LayerPositionChanged(UndoRedoManager Manager, int OldPosition, int NewPosition)
+            : base(Manager)
+        {
+            m_OldPosition = OldPosition;
+            m_NewPosition = NewPosition;
+            m_DoOnRegister = true;
+        }
+
+        public override void Undo()
+        {
+            Core.MoveLayer(m_NewPosition, m_OldPosition);
+            base.Undo();
+        }
+
+        public override void Redo()
+        {
+            Core.MoveLayer(m_OldPosition, m_NewPosition);
+            base.Redo();
+        }
+
         protected override void UndoSetControlValue()
         {
             LayerList pLayerList = m_pManager.GetLayersListBox() as LayerList;

@@ -65,5 +65,15 @@ namespace ArtStudio
             // Resets the dumper so it does not keep the copied mask state.
             m_pManager.MaskDumper.ForceReset();
         }
+
+        public override void Redo()
+        {
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(Core.Layers[m_LayerIndex].Mask))
+            {
+                g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
+                g.DrawImageUnscaled(Core.Layers[m_FromLayerIndex].Mask, 0, 0);
+            }
+            m_pManager.MaskDumper.ForceReset();
+        }
     }
 }

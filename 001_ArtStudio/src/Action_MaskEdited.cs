@@ -14,6 +14,19 @@ namespace ArtStudio
         /// </summary>
         protected FileInfo m_NewMask = null;        //:< Masked image file
 
+        /// <summary>
+        /// Made when a paint stroke ends, which has already changed the mask. The action takes
+        /// over both mask files.
+        /// </summary>
+        public unsafe Action_MaskEdited(UndoRedoManager Manager, int iLayerIndex, IntRect ImageRect, FileInfo OldMask, FileInfo NewMask)
+        : base(Manager, iLayerIndex)
+        {
+            m_pImageRect = (IntRect*)System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(IntRect));
+            *m_pImageRect = ImageRect;
+            m_OldMask = OldMask;
+            m_NewMask = NewMask;
+        }
+
         // Dispose resources must as quick as possible as they are called
         // very often. DO NOT USE ANY FUNCTION THAT CALLS DISPOSE!!! This will
         // cause a infinite loop that will slow ArtStudio to a haldt!

@@ -66,5 +66,14 @@ namespace ArtStudio
             // Resets the dumper so later dumps reflect the restored mask.
             m_pManager.MaskDumper.ForceReset();
         }
+
+        public override void Redo()
+        {
+            using (Graphics g = Graphics.FromImage(Core.Layers[m_LayerIndex].Mask))
+            {
+                g.Clear(m_FillColor);
+            }
+            m_pManager.MaskDumper.ForceReset();
+        }
     }
 }

@@ -229,6 +229,12 @@ namespace ArtStudio
             e.Node.ImageIndex = 0;
         }
 
+        private void tvFilters_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            // Only a filter type, below a category, can be confirmed.
+            bnOk.Enabled = e.Node.Level != 0;
+        }
+
         private void tvFilters_MouseDoubleClick(object sender, MouseEventArgs e)
         {
             TreeView tv = tvFilters;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Resources;
 using System.IO;
+using System.Drawing;
+using System.Drawing.Drawing2D;
 using Pelravik.Windows.Forms;
 using StdNative;
 
@@ -57,6 +59,56 @@ namespace ArtStudio
             m_MaskDumper.ForceReset();
 
             Utils.FullCollect();
+        }
+
+        /// <summary>
+        /// Adds an action after the current one, unless the current action merges it; the entries
+        /// that could have been redone are freed and dropped.
+        /// </summary>
+        public void RegisterAction(Action_Base Action)
+        {
+            if (m_iCurrentAction >= 0 && m_Actions[m_iCurrentAction].Merge(Action))
+            {
+                Action.Free();
+                // The saved state is gone once the saved action has taken in another change.
+                if (m_iSavedOnAction == m_iCurrentAction)
+                    m_iSavedOnAction = -2;
+                return;
+            }
+
+            for (int i = m_Actions.Count - 1; i > m_iCurrentAction; --i)
+            {
+                m_Actions[i].Free();
+                m_Actions.RemoveAt(i);
+            }
+            // A dropped saved entry can never be current again, so the scene stays dirty until
+            // the next save.
+            if (m_iSavedOnAction > m_iCurrentAction)
+                m_iSavedOnAction = -2;
+
+            m_Actions.Add(Action);
+            m_iCurrentAction = m_Actions.Count - 1;
+
+            if (Action.m_DoOnRegister)
+                Action.Redo();
+        }
+
+        public void Undo()
+        {
+            if (CanUndo)
+            {
+                m_Actions[m_iCurrentAction].Undo();
+                --m_iCurrentAction;
+            }
+        }
+
+        public void Redo()
+        {
+            if (CanRedo)
+            {
+                ++m_iCurrentAction;
+                m_Actions[m_iCurrentAction].Redo();
+            }
         }
 
         public static UndoRedoManager Instance
@@ -185,6 +237,38 @@ namespace ArtStudio
         protected NativeWideString          m_OldName;
         protected NativeWideString          m_NewName;
 
+        public Action_LayerNameChanged(UndoRedoManager Manager, int iLayerIndex, string OldName, string NewName)
+            : base(Manager)
+        {
+            m_LayerIndex = iLayerIndex;
+            m_OldName = new NativeWideString(OldName);
+            m_NewName = new NativeWideString(NewName);
+        }
+
+        public override void Undo()
+        {
+            SetLayerName(m_OldName);
+            base.Undo();
+        }
+
+        public override void Redo()
+        {
+            SetLayerName(m_NewName);
+            base.Redo();
+        }
+
+        /// <summary>
+        /// Renames the layer in the scene and selects it in the layer list, because the name box
+        /// shows the selected layer.
+        /// </summary>
+        void SetLayerName(NativeWideString Name)
+        {
+            Core.Layers[m_LayerIndex].Name = Name.ToString();
+
+            LayerList layersList = m_pManager.GetLayersListBox() as LayerList;
+            layersList.SelectedIndex = m_LayerIndex;
+        }
+
         protected override void UndoSetControlValue()
         {
             TextBox nameBox = m_pManager.GetLayerNameTextBox() as TextBox;
@@ -278,6 +362,55 @@ namespace ArtStudio
         protected bool          m_bIsActionAdd;
 
         /// <summary>
+        /// The layer is added or removed when the action is registered. The action copies the
+        /// parameters and takes over the mask file, which it deletes in Free.
+        /// </summary>
+        public Action_LayerAddRemove(UndoRedoManager Manager, bool bIsActionAdd, uint LayerIndex, string LayerName,
+                                     int FilterIndex, bool bVisible, NativeParamMap mapParams, FileInfo MaskFile)
+            : base(Manager)
+        {
+            m_bIsActionAdd = bIsActionAdd;
+            m_LayerIndex = LayerIndex;
+            m_LayerName = new NativeWideString(LayerName);
+            m_FilterIndex = FilterIndex;
+            m_bVisible = bVisible;
+            m_mapParams = new NativeParamMap(mapParams);
+            m_MaskFile = MaskFile;
+
+            m_ActionNameKey = bIsActionAdd ? "Action_LayerAdd" : "Action_LayerRemove";
+            m_DoOnRegister = true;
+        }
+
+        public override void Undo()
+        {
+            if (m_bIsActionAdd)
+                RemoveLayer();
+            else
+                InsertLayer();
+        }
+
+        public override void Redo()
+        {
+            if (m_bIsActionAdd)
+                InsertLayer();
+            else
+                RemoveLayer();
+        }
+
+        void InsertLayer()
+        {
+            Core.Layers.Insert((int)m_LayerIndex, new Layer(m_LayerName.ToString(), m_FilterIndex, m_bVisible,
+                                                            new NativeParamMap(m_mapParams), Core.LoadImage(m_MaskFile)));
+            RedoSetControlValue();
+        }
+
+        void RemoveLayer()
+        {
+            Core.Layers.RemoveAt((int)m_LayerIndex);
+            UndoSetControlValue();
+        }
+
+        /// <summary>
         /// Undoing an add removes the item at the stored index and selects the one before it. For
         /// example, index 3 is removed and item 2 is selected. At index 0 the selection becomes -1.
         /// </summary>
@@ -296,7 +429,7 @@ namespace ArtStudio
         {
             LayerList layersList = m_pManager.GetLayersListBox() as LayerList;
 
-            layersList.Items.Insert((int)m_LayerIndex, new LayerItem(m_LayerName.ToString()));
+            layersList.Items.Insert((int)m_LayerIndex, new LayerItem(m_LayerName.ToString()) { Visible = m_bVisible });
             layersList.SelectedIndex = (int)m_LayerIndex;
             layersList.DropIndex = -1;
 
@@ -362,6 +495,34 @@ namespace ArtStudio
         protected NativeParamName       m_pParamName;
         protected sVector4_ptr          m_pVecOld;
         protected sVector4_ptr          m_pVecNew;
+
+        public Action_NumericParamChanged(UndoRedoManager Manager, int iLayerIndex, int iParamIndex, string ParamName,
+                                          sVector4 OldValue, sVector4 NewValue)
+            : base(Manager)
+        {
+            m_LayerIndex = iLayerIndex;
+            m_ParamIndex = iParamIndex;
+            m_pParamName = new NativeParamName(ParamName);
+            m_pVecOld = new sVector4_ptr(OldValue);
+            m_pVecNew = new sVector4_ptr(NewValue);
+        }
+
+        public override unsafe void Undo()
+        {
+            SetSceneValue(m_pVecOld);
+            base.Undo();
+        }
+
+        public override unsafe void Redo()
+        {
+            SetSceneValue(m_pVecNew);
+            base.Redo();
+        }
+
+        unsafe void SetSceneValue(sVector4* Value)
+        {
+            Core.Layers[m_LayerIndex].Params[m_pParamName.ToString()] = *Value;
+        }
 
         protected override void UndoSetControlValue()
         {
@@ -433,6 +594,32 @@ namespace ArtStudio
     {
         protected int       m_LayerIndex;
         protected FileInfo  m_OldMask;
+
+        protected Action_MaskEditionBase(UndoRedoManager Manager, int iLayerIndex)
+            : base(Manager)
+        {
+            m_LayerIndex = iLayerIndex;
+        }
+
+        /// <summary>
+        /// Writes the file's image into the layer's mask: all of it for a null rectangle, else only
+        /// that rectangle.
+        /// </summary>
+        protected unsafe void ApplyImage(FileInfo ImageFile, IntRect* pRect)
+        {
+            Bitmap mask = Core.Layers[m_LayerIndex].Mask;
+            using (Bitmap image = Core.LoadImage(ImageFile))
+            using (Graphics g = Graphics.FromImage(mask))
+            {
+                Rectangle source = new Rectangle(Point.Empty, image.Size);
+                Rectangle target = new Rectangle(Point.Empty, mask.Size);
+                if (null != pRect)
+                    source = target = new Rectangle(pRect->x, pRect->y, pRect->width, pRect->height);
+
+                g.CompositingMode = CompositingMode.SourceCopy;
+                g.DrawImage(image, target, source, GraphicsUnit.Pixel);
+            }
+        }
 
         /// <summary>
         /// Each mask action supplies its own Undo and Redo. The control hooks below are empty
