@@ -57,6 +57,23 @@ namespace ArtStudio.Tests
         }
 
         [Fact]
+        public void TheEditorOpensInsideTheButtonOnAForm()
+        {
+            using (Form form = new Form())
+            {
+                NumericButton nb = new NumericButton();
+                nb.Bounds = new Rectangle(20, 20, 200, 24);
+                form.Controls.Add(nb);
+                form.Show();
+                TestUtil.Call(nb, "OnKeyUp", new KeyEventArgs(Keys.Return));
+                Application.DoEvents();
+
+                Control editor = nb.Controls[0];
+                Assert.True(nb.RectangleToScreen(nb.ClientRectangle).Contains(editor.PointToScreen(new Point(1, 1))));
+            }
+        }
+
+        [Fact]
         public void EscapeInTheEditorRestoresTheValue()
         {
             NumericButton nb = new NumericButton();

@@ -316,6 +316,15 @@ namespace Pelravik.Windows.Forms
 
         #region reimplementing Events
 
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            // The editor makes its window on its first resize, which can come before this
+            // control has one; Mono then leaves that window outside, so it is put back inside.
+            m_udEdit.Parent = null;
+            m_udEdit.Parent = this;
+        }
+
         protected override void OnFontChanged(EventArgs e)
         {
             Invalidate();
