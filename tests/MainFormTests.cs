@@ -210,6 +210,18 @@ namespace ArtStudio.Tests
         }
 
         [Fact]
+        public void ClosingTheWindowDeletesTheHistoryFiles()
+        {
+            string[] before = Directory.GetFiles(Path.GetTempPath(), "*.png");
+            m_Form.miFillBlack.PerformClick();
+            string[] held = Array.FindAll(Directory.GetFiles(Path.GetTempPath(), "*.png"), f => Array.IndexOf(before, f) < 0);
+            Assert.NotEmpty(held);
+
+            m_Form.Close();
+            Assert.True(Array.TrueForAll(held, f => !File.Exists(f)));
+        }
+
+        [Fact]
         public void SavingAnImageClearsTheTitleMark()
         {
             Assert.Equal("ArtStudio", m_Form.Text);
