@@ -238,20 +238,27 @@ namespace ArtStudio.Tests
             }
         }
 
-        static void Mouse(WinFormsVirtualHoster hoster, string method, int x, int y)
+        readonly WinFormsVirtualHoster m_Hoster = new WinFormsVirtualHoster();
+
+        TestControl HostedChild()
         {
-            TestUtil.Call(hoster, method, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
+            TestControl child = new TestControl(new Rectangle(10, 10, 20, 20));
+            child.HostOwner = m_Hoster;
+            return child;
+        }
+
+        void Mouse(string method, int x, int y)
+        {
+            TestUtil.Call(m_Hoster, method, new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
         }
 
         [Fact]
         public void PressAndReleaseInsideAChildClickIt()
         {
-            WinFormsVirtualHoster hoster = new WinFormsVirtualHoster();
-            TestControl child = new TestControl(new Rectangle(10, 10, 20, 20));
-            child.HostOwner = hoster;
+            TestControl child = HostedChild();
 
-            Mouse(hoster, "OnMouseDown", 15, 15);
-            Mouse(hoster, "OnMouseUp", 16, 16);
+            Mouse("OnMouseDown", 15, 15);
+            Mouse("OnMouseUp", 16, 16);
             Assert.Equal(1, child.Clicks);
             Assert.Equal(0, child.DoubleClicks);
         }
@@ -259,14 +266,12 @@ namespace ArtStudio.Tests
         [Fact]
         public void TwoQuickReleasesMakeADoubleClickAndNoClick()
         {
-            WinFormsVirtualHoster hoster = new WinFormsVirtualHoster();
-            TestControl child = new TestControl(new Rectangle(10, 10, 20, 20));
-            child.HostOwner = hoster;
+            TestControl child = HostedChild();
 
-            Mouse(hoster, "OnMouseDown", 15, 15);
-            Mouse(hoster, "OnMouseUp", 15, 15);
-            Mouse(hoster, "OnMouseDown", 15, 15);
-            Mouse(hoster, "OnMouseUp", 15, 15);
+            Mouse("OnMouseDown", 15, 15);
+            Mouse("OnMouseUp", 15, 15);
+            Mouse("OnMouseDown", 15, 15);
+            Mouse("OnMouseUp", 15, 15);
             Assert.Equal(1, child.Clicks);
             Assert.Equal(1, child.DoubleClicks);
         }
@@ -274,23 +279,20 @@ namespace ArtStudio.Tests
         [Fact]
         public void PressReleasedOutsideRaisesNoClick()
         {
-            WinFormsVirtualHoster hoster = new WinFormsVirtualHoster();
-            TestControl child = new TestControl(new Rectangle(10, 10, 20, 20));
-            child.HostOwner = hoster;
+            TestControl child = HostedChild();
 
-            Mouse(hoster, "OnMouseDown", 15, 15);
-            Mouse(hoster, "OnMouseUp", 50, 50);
-            Mouse(hoster, "OnMouseUp", 15, 15);
+            Mouse("OnMouseDown", 15, 15);
+            Mouse("OnMouseUp", 50, 50);
+            Mouse("OnMouseUp", 15, 15);
             Assert.Equal(0, child.Clicks);
         }
 
         [Fact]
         public void AChildRegisteredTwiceThrows()
         {
-            WinFormsVirtualHoster hoster = new WinFormsVirtualHoster();
             TestControl child = new TestControl(new Rectangle(0, 0, 5, 5));
-            hoster.Register(child);
-            Assert.Throws<ArgumentException>(() => hoster.Register(child));
+            m_Hoster.Register(child);
+            Assert.Throws<ArgumentException>(() => m_Hoster.Register(child));
 
             TestControl owner = new TestControl(new Rectangle(0, 0, 5, 5));
             owner.Register(child);
@@ -300,9 +302,8 @@ namespace ArtStudio.Tests
         [Fact]
         public void NestedChildAbsoluteRectAddsItsOwnersOffset()
         {
-            WinFormsVirtualHoster hoster = new WinFormsVirtualHoster();
             TestControl owner = new TestControl(new Rectangle(10, 20, 100, 100));
-            owner.HostOwner = hoster;
+            owner.HostOwner = m_Hoster;
             TestControl child = new TestControl(new Rectangle(5, 5, 10, 10));
             child.HostOwner = owner;
 
@@ -312,16 +313,14 @@ namespace ArtStudio.Tests
         [Fact]
         public void MouseMoveRaisesEnterAndLeave()
         {
-            WinFormsVirtualHoster hoster = new WinFormsVirtualHoster();
-            TestControl child = new TestControl(new Rectangle(10, 10, 20, 20));
-            child.HostOwner = hoster;
+            TestControl child = HostedChild();
 
-            Mouse(hoster, "OnMouseMove", 15, 15);
+            Mouse("OnMouseMove", 15, 15);
             Assert.True(child.MouseOver);
-            Mouse(hoster, "OnMouseMove", 50, 50);
+            Mouse("OnMouseMove", 50, 50);
             Assert.False(child.MouseOver);
-            Mouse(hoster, "OnMouseMove", 15, 15);
-            TestUtil.Call(hoster, "OnMouseLeave", EventArgs.Empty);
+            Mouse("OnMouseMove", 15, 15);
+            TestUtil.Call(m_Hoster, "OnMouseLeave", EventArgs.Empty);
             Assert.False(child.MouseOver);
         }
     }
