@@ -44,16 +44,36 @@ namespace ArtStudio.Tests
             Assert.Equal(1, count);
         }
 
+        /// <summary>
+        /// A key press as the message loop hands it on: the form's dialog keys come first unless
+        /// the control claims the key.
+        /// </summary>
+        static void KeyDown(Control control, Keys key)
+        {
+            Message m = Message.Create(control.Handle, 0x100, (IntPtr)key, IntPtr.Zero);
+            if (control.PreProcessControlMessage(ref m) != PreProcessControlState.MessageProcessed)
+                TestUtil.Call(control, "WndProc", m);
+        }
+
         [Fact]
         public void ArrowKeysStepByIncrement()
         {
-            NumericButton nb = new NumericButton();
-            nb.Increment = 5;
-            nb.Value = 20;
-            TestUtil.Call(nb, "OnKeyDown", new KeyEventArgs(Keys.Up));
-            Assert.Equal(25, nb.Value);
-            TestUtil.Call(nb, "OnKeyDown", new KeyEventArgs(Keys.Left));
-            Assert.Equal(20, nb.Value);
+            using (Form form = new Form())
+            {
+                NumericButton nb = new NumericButton();
+                nb.Increment = 5;
+                nb.Value = 20;
+                nb.Bounds = new Rectangle(20, 20, 200, 24);
+                form.Controls.Add(nb);
+                form.Controls.Add(new Button());
+                form.Show();
+                nb.Focus();
+                KeyDown(nb, Keys.Up);
+                Assert.Equal(25, nb.Value);
+                KeyDown(nb, Keys.Left);
+                Assert.Equal(20, nb.Value);
+                Assert.True(nb.Focused);
+            }
         }
 
         [Fact]
@@ -88,6 +108,34 @@ namespace ArtStudio.Tests
 
             TestUtil.Call(editor, "OnKeyUp", new KeyEventArgs(Keys.Escape));
             Assert.Equal(30, nb.Value);
+        }
+
+        [Fact]
+        public void AValueTypedAfterAnEscapeThatChangedNothingIsTaken()
+        {
+            using (Form form = new Form())
+            {
+                NumericButton nb = new NumericButton();
+                nb.Value = 100;
+                nb.Bounds = new Rectangle(20, 20, 200, 24);
+                form.Controls.Add(nb);
+                form.Show();
+                nb.Focus();
+                NumericEdit editor = (NumericEdit)nb.Controls[0];
+
+                TestUtil.Call(nb, "OnKeyUp", new KeyEventArgs(Keys.Return));
+                TestUtil.Call(editor, "OnKeyUp", new KeyEventArgs(Keys.Escape));
+                TestUtil.Call(nb, "OnKeyUp", new KeyEventArgs(Keys.Return));
+                editor.Text = "40";
+                TestUtil.Call(editor, "OnKeyUp", new KeyEventArgs(Keys.Return));
+                Assert.Equal(40, nb.Value);
+
+                // Escape after typing still drops the typed text.
+                TestUtil.Call(nb, "OnKeyUp", new KeyEventArgs(Keys.Return));
+                editor.Text = "70";
+                TestUtil.Call(editor, "OnKeyUp", new KeyEventArgs(Keys.Escape));
+                Assert.Equal(40, nb.Value);
+            }
         }
     }
 
@@ -210,9 +258,13 @@ namespace ArtStudio.Tests
                 List<VisibleEventArgs> events = new List<VisibleEventArgs>();
                 list.ItemVisbleChanged += delegate (object sender, VisibleEventArgs e) { events.Add(e); };
 
+                List<Rectangle> repainted = new List<Rectangle>();
+                list.Invalidated += delegate (object sender, InvalidateEventArgs e) { repainted.Add(e.InvalidRect); };
+
                 Rectangle item = list.GetItemRectangle(1);
                 TestUtil.Call(list, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, item.Right - 10, item.Top + 10, 0));
                 Assert.False(((LayerItem)list.Items[1]).Visible);
+                Assert.Contains(repainted, r => r.Contains(item.Right - 10, item.Top + 10));
                 Assert.Single(events);
                 Assert.Equal(1, events[0].Index);
                 Assert.False(events[0].Visible);
@@ -229,12 +281,20 @@ namespace ArtStudio.Tests
         class TestControl : VirtualControl
         {
             public int Clicks, DoubleClicks;
+            public Color Fill = Color.Empty;
 
             public TestControl(Rectangle area)
             {
                 AreaRect = area;
                 VirtualClick += delegate { Clicks++; };
                 VirtualDoubleClick += delegate { DoubleClicks++; };
+            }
+
+            public override void VirtualDraw(VirtualControlDrawParams pe)
+            {
+                if (!Fill.IsEmpty)
+                    pe.Graphics.FillRectangle(new SolidBrush(Fill), AbsoluteRect);
+                base.VirtualDraw(pe);
             }
         }
 
@@ -308,6 +368,30 @@ namespace ArtStudio.Tests
             child.HostOwner = owner;
 
             Assert.Equal(new Rectangle(15, 25, 10, 10), child.AbsoluteRect);
+        }
+
+        [Fact]
+        public void ANestedChildIsDrawnAtItsAbsoluteRectClippedToItsOwner()
+        {
+            TestControl owner = new TestControl(new Rectangle(20, 20, 40, 40));
+            owner.HostOwner = m_Hoster;
+            TestControl child = new TestControl(new Rectangle(30, 30, 20, 20));
+            child.Fill = Color.Red;
+            child.HostOwner = owner;
+            TestControl sibling = new TestControl(new Rectangle(0, 0, 10, 10));
+            sibling.Fill = Color.Blue;
+            sibling.HostOwner = m_Hoster;
+
+            using (Bitmap bmp = new Bitmap(100, 100))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.Clear(Color.White);
+                TestUtil.Call(m_Hoster, "OnPaint", new PaintEventArgs(g, new Rectangle(0, 0, 100, 100)));
+                Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(55, 55).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(35, 35).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(65, 65).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(5, 5).ToArgb());
+            }
         }
 
         [Fact]

@@ -194,6 +194,8 @@ namespace Pelravik.Windows.Forms
                     LayerItem item = Items[index] as LayerItem;
                     // Toggled before the event is raised, so handlers receive the new state.
                     item.Visible = !item.Visible;
+                    // The click was drawn before the flip, so the eye is repainted here.
+                    Invalidate(GetItemRectangle(index));
                     if (ItemVisbleChanged != null)
                     {
                         ItemVisbleChanged(this, new VisibleEventArgs(item.Visible, index));

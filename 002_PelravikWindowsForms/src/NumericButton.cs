@@ -291,6 +291,9 @@ namespace Pelravik.Windows.Forms
         void m_udEdit_Leave(object sender, EventArgs e)
         {
             m_udEdit.Visible = false;
+            // The editor commits its text before this is raised, so a cancel ends here even when
+            // the restore raised no event to clear it.
+            m_bEditCanceled = false;
             Invalidate();
         }
 
@@ -664,6 +667,21 @@ namespace Pelravik.Windows.Forms
             }
             else
                 base.WndProc(ref m);
+        }
+
+        protected override bool IsInputKey(Keys keyData)
+        {
+            // Mono sends no WM_GETDLGCODE; its key handling asks here before the arrow keys move
+            // the focus, so they are claimed for OnKeyDown on both.
+            switch (keyData & Keys.KeyCode)
+            {
+                case Keys.Left:
+                case Keys.Right:
+                case Keys.Up:
+                case Keys.Down:
+                    return true;
+            }
+            return base.IsInputKey(keyData);
         }
 
         #endregion

@@ -420,23 +420,18 @@ namespace Pelravik.Windows.Forms
 		/// <param name="pe">Parameter class for drawing the virtual control</param>
 		public virtual void VirtualDraw( VirtualControlDrawParams pe )
 		{
-			// Clip and transform are saved and put back so that siblings drawn later see the
-			// caller's state.
+			// The clip is saved and put back so that siblings drawn later see the caller's state.
+			// Children draw at their AbsoluteRect, which is in host coordinates already.
 			Region clip = pe.Graphics.Clip;
 			Rectangle r = AbsoluteRect;
 			pe.Graphics.SetClip( r );
-
-			// translate to the relative coordinate system for this virtual control
-			pe.Graphics.TranslateTransform( (float)( -r.X ), (float)( -r.Y ) );
 
 			foreach (IVirtualHosterControl control in m_Controls)
 			{
 				control.VirtualDraw( pe );
 			}
 
-			// restore the clip and the translation
-			pe.Graphics.TranslateTransform( (float)( r.X ), (float)( r.Y ) );
-			// Only the translation is undone; any transform a child leaves behind stays in place.
+			// restore the clip
 			pe.Graphics.Clip = clip;
 		}
 
