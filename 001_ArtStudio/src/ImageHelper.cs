@@ -65,11 +65,17 @@ namespace ArtStudio
             Rectangle rec = new Rectangle(0, 0, Image.Width, Image.Height);
 
             // draw the semi transparent image over the original one
-            g.DrawImage(BlendWith, rec, 0, 0, BlendWith.Width, BlendWith.Height, GraphicsUnit.Pixel, ia);
-
-            if (g != null)
+            try
             {
-                g.Dispose();
+                g.DrawImage(BlendWith, rec, 0, 0, BlendWith.Width, BlendWith.Height, GraphicsUnit.Pixel, ia);
+            }
+            finally
+            {
+                ia.Dispose();
+                if (g != null)
+                {
+                    g.Dispose();
+                }
             }
         }
 

@@ -411,8 +411,9 @@ namespace ArtStudio
         }
 
         /// <summary>
-        /// Undoing an add removes the item at the stored index and selects the one before it. For
-        /// example, index 3 is removed and item 2 is selected. At index 0 the selection becomes -1.
+        /// Undoing an add, or redoing a removal, removes the item at the stored index and selects
+        /// the one before it. For example, index 3 is removed and item 2 is selected. At index 0
+        /// the selection becomes -1.
         /// </summary>
         protected override void UndoSetControlValue()
         {
@@ -423,7 +424,7 @@ namespace ArtStudio
         }
 
         /// <summary>
-        /// Redo puts the item back at the same index and selects it.
+        /// Redoing an add, or undoing a removal, puts the item back at the same index and selects it.
         /// </summary>
         protected override void RedoSetControlValue()
         {
