@@ -165,6 +165,15 @@ namespace ArtStudio.Tests
             ne.Maximum = 100;
             ne.Minimum = 60;
             Assert.Equal(60M, ne.Value);
+            // A bound set past the other one before that one is moved, on a thread of its own, so
+            // that a stack overflow fails this test instead of ending the run.
+            Exception error = null;
+            System.Threading.Thread thread = new System.Threading.Thread(() => { try { ne.Minimum = 200; } catch (Exception e) { error = e; } });
+            thread.Start();
+            thread.Join();
+            Assert.Null(error);
+            ne.Maximum = 300;
+            Assert.Equal(200M, ne.Value);
         }
 
         [Fact]
@@ -382,15 +391,39 @@ namespace ArtStudio.Tests
             sibling.Fill = Color.Blue;
             sibling.HostOwner = m_Hoster;
 
+            bool painted = false;
+            m_Hoster.Paint += delegate { painted = true; };
+
             using (Bitmap bmp = new Bitmap(100, 100))
             using (Graphics g = Graphics.FromImage(bmp))
             {
                 g.Clear(Color.White);
                 TestUtil.Call(m_Hoster, "OnPaint", new PaintEventArgs(g, new Rectangle(0, 0, 100, 100)));
+                Assert.True(painted);
                 Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(55, 55).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(35, 35).ToArgb());
                 Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(65, 65).ToArgb());
                 Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(5, 5).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void MovingOrResizingAChildRepaintsTheAreaItLeaves()
+        {
+            using (Form form = new Form())
+            {
+                m_Hoster.Size = new Size(100, 100);
+                form.Controls.Add(m_Hoster);
+                form.Show();
+                TestControl child = HostedChild();
+                List<Rectangle> repainted = new List<Rectangle>();
+                m_Hoster.Invalidated += delegate (object sender, InvalidateEventArgs e) { repainted.Add(e.InvalidRect); };
+
+                child.AreaRect = new Rectangle(50, 50, 20, 20);
+                Assert.Equal(new[] { new Rectangle(10, 10, 20, 20), new Rectangle(50, 50, 20, 20) }, repainted);
+                repainted.Clear();
+                child.AreaWidth = 10;
+                Assert.Equal(new[] { new Rectangle(50, 50, 20, 20), new Rectangle(50, 50, 10, 20) }, repainted);
             }
         }
 
@@ -472,6 +505,22 @@ namespace ArtStudio.Tests
             HtmlResult sample = Follow("file:///app/sample%233", out cancelled);
             Assert.Equal(HtmlResultType.OpenSampleProject, sample.Result);
             Assert.Equal("3", sample.Data);
+            sample = Follow("file:///app/sample#4", out cancelled);
+            Assert.Equal(HtmlResultType.OpenSampleProject, sample.Result);
+            Assert.Equal("4", sample.Data);
+        }
+
+        [Fact]
+        public void HidingTheDialogWhileItsPageLoadsReturnsCancel()
+        {
+            // The page never loads under Mono, so the wait goes on until the timer hides the dialog.
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 50;
+                timer.Tick += delegate { timer.Stop(); HtmlDialogManager.Instance.HideDialog(); };
+                timer.Start();
+                Assert.Equal(HtmlResultType.Cancel, HtmlDialogManager.Instance.ShowHtml(null, "start.html").Result);
+            }
         }
 
         [Fact]

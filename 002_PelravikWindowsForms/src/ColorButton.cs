@@ -132,6 +132,7 @@ namespace Pelravik.Windows.Forms
 			Brush DrawBrush = new SolidBrush( Col );
 			// The fill is inset by 1 pixel so the border drawn next stays visible.
 			pe.Graphics.FillRectangle( DrawBrush, 1, 1, Width - 2, Height - 2 );
+			DrawBrush.Dispose();
 			if ( this.Enabled )
 			{
 				Color BoundColor = (this.Focused ? SystemColors.Highlight : Appearance.VisualStyle.cBorder);
@@ -140,7 +141,8 @@ namespace Pelravik.Windows.Forms
 					Width, Height, m_bPressed );
 			}
 			else
-				pe.Graphics.DrawRectangle( new Pen( Appearance.VisualStyle.cBorder), 0, 0, Width - 1, Height - 1 );
+				using (Pen BorderPen = new Pen( Appearance.VisualStyle.cBorder))
+					pe.Graphics.DrawRectangle( BorderPen, 0, 0, Width - 1, Height - 1 );
 			// The caption colour is chosen against the actual fill, which is the disabled fill
 			// when the control is disabled.
 			TextRenderer.DrawText( pe.Graphics, this.Text, this.Font, 

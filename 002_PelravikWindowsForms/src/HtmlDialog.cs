@@ -38,7 +38,8 @@ namespace Pelravik.Windows.Forms
             if (strPage == "new") m_Result.Result = HtmlResultType.NewProject;
             else if (strPage == "open") m_Result.Result = HtmlResultType.OpenProject;
             else if (strPage == "website") m_Result.Result = HtmlResultType.Navigate;
-            else if (strPage.Split('#') is string[] parts && parts.Length == 2 && parts[0] == "sample")
+            // The sample's data follows a '#', which the Url keeps apart as its fragment.
+            else if ((strPage + e.Url.Fragment).Split('#') is string[] parts && parts.Length == 2 && parts[0] == "sample")
             {
                 m_Result.Result = HtmlResultType.OpenSampleProject;
                 m_Result.Data = parts[1];
@@ -106,6 +107,10 @@ namespace Pelravik.Windows.Forms
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && (m_LoadedEvent != null))
+            {
+                m_LoadedEvent.Dispose();
             }
             base.Dispose(disposing);
         }

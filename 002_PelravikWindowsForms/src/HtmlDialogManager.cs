@@ -36,16 +36,18 @@ namespace Pelravik.Windows.Forms
         }
 
         /// <summary>
-        /// Unlike the overload above, this one does not check for null while waiting, so HideDialog
-        /// during DoEvents is not handled here.
+        /// As in the overload above, HideDialog called during DoEvents ends the wait and returns
+        /// Cancel.
         /// </summary>
         public HtmlResult ShowHtml(IWin32Window Owner, string HtmlUrl)
         {
             currentDialog = new HtmlDialog(HtmlUrl);
-            while (!currentDialog.WaitForDocumentLoaded(10))
+            while (currentDialog != null && !currentDialog.WaitForDocumentLoaded(10))
             {
                 Application.DoEvents();
             }
+            if (currentDialog == null)
+                return new HtmlResult();
             currentDialog.ShowDialog(Owner);
             HtmlResult result = currentDialog.Result;
             HideDialog();

@@ -117,9 +117,11 @@ namespace Pelravik.Windows.Forms
                 g.DrawImage(m_LayerImage, 2, 2, 22,22);
             }
             g.DrawLine(borderColor, 0, 0, Width, 0);
-            g.DrawLine(borderColor, 0, Height, Width, Height);
+            g.DrawLine(borderColor, 0, Height - 1, Width, Height - 1);
             
             gradient_brush.Dispose();
+            white.Dispose();
+            borderColor.Dispose();
             g.Dispose();
 
             return result;
@@ -136,6 +138,7 @@ namespace Pelravik.Windows.Forms
         }
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             // A zero width or height would make the Bitmap constructor throw, for example while
             // the control is minimised.
             if (ClientSize.Width > 0 && ClientSize.Height > 0)

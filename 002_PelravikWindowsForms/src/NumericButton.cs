@@ -148,8 +148,8 @@ namespace Pelravik.Windows.Forms
                 CheckParams();
 
                 Invalidate();
-                // The previous position is compared with the unrounded argument.
-                if ( dWas != value && ValueChanged != null )
+                // The previous position is compared with the stored one, after rounding and clamping.
+                if ( dWas != m_dPos && ValueChanged != null )
                         ValueChanged(this, EventArgs.Empty);
                 
             }
@@ -417,7 +417,9 @@ namespace Pelravik.Windows.Forms
             {
                 bool left = e.Button == MouseButtons.Left;
                 bool right = left;
-                Cursor.Show();
+                // Only a left press hid the cursor.
+                if (left)
+                    Cursor.Show();
 
                 if (!m_udEdit.Visible)
                     Focus();
@@ -603,8 +605,8 @@ namespace Pelravik.Windows.Forms
                 pe.Graphics.DrawImageUnscaled(BackgroundBitmap, 1, 1);
             }
             else
-                pe.Graphics.FillRectangle(new SolidBrush(CurrentColors.ColorFill),
-                                          0, 0, Width - 1, Height - 1);
+                using (SolidBrush FillBrush = new SolidBrush(CurrentColors.ColorFill))
+                    pe.Graphics.FillRectangle(FillBrush, 0, 0, Width - 1, Height - 1);
 
             if (m_BaseBitmap != null && m_bSliding)
             {
@@ -621,8 +623,8 @@ namespace Pelravik.Windows.Forms
                 VirtualsUtils.DrawButtonBorder(pe.Graphics, highlight, Width, Height, false);
             }
             else
-                pe.Graphics.DrawRectangle(new Pen(CurrentColors.ColorBorder),
-                                          0, 0, Width - 1, Height - 1);
+                using (Pen BorderPen = new Pen(CurrentColors.ColorBorder))
+                    pe.Graphics.DrawRectangle(BorderPen, 0, 0, Width - 1, Height - 1);
 
             Rectangle r = ClientRectangle;
             // While sliding, the text is centred above the striped band.
@@ -835,8 +837,8 @@ namespace Pelravik.Windows.Forms
                 m_BaseBitmap = new Bitmap(width, m_BaseHeight);
                 Graphics gfx = Graphics.FromImage(m_BaseBitmap);
                 Pen BasePen = new Pen(Appearance.VisualStyle.cNormalFill, 1f);
-                gfx.FillRectangle(new SolidBrush(Appearance.VisualStyle.cHighlightedFillDark),
-                                    0,0,width,m_BaseHeight);
+                using (SolidBrush BaseBrush = new SolidBrush(Appearance.VisualStyle.cHighlightedFillDark))
+                    gfx.FillRectangle(BaseBrush, 0,0,width,m_BaseHeight);
                 // Diagonals rise m_BaseHeight over m_BaseHeight pixels and repeat every
                 // m_BaseHeight. That period is why the modulo offset in OnPaint repeats without a
                 // seam. Starting one period left of zero stripes the left edge too.
@@ -847,6 +849,8 @@ namespace Pelravik.Windows.Forms
                         gfx.DrawLine(BasePen, x0 + i, m_BaseHeight, x0 + m_BaseHeight + i, 0);
                     x0 += m_BaseHeight;
                 }
+                BasePen.Dispose();
+                gfx.Dispose();
             }
         }
 

@@ -34,7 +34,9 @@ namespace Pelravik.Windows.Forms
                         // raises the event like any other value.
                         Value = m_Minimum;
                     }
-                    else if (value > m_Maximum)
+                    // While the bounds cross, the minimum wins, so the two clamps cannot hand the
+                    // value back and forth.
+                    else if (value > m_Maximum && m_Maximum >= m_Minimum)
                     {
                         Value = m_Maximum;
                     }
@@ -377,20 +379,27 @@ namespace Pelravik.Windows.Forms
                     // used by the button rectangles.
                     IntPtr hDC = WinAPI.GetWindowDC(m.HWnd);
                     Graphics g = Graphics.FromHdc(hDC);
-                    foreach (VirtualButton NCButton in Buttons)
+                    try
                     {
-                        NCButton.Paint(g);
+                        foreach (VirtualButton NCButton in Buttons)
+                        {
+                            NCButton.Paint(g);
+                        }
                     }
-                    WinAPI.ReleaseDC(m.HWnd, hDC);
+                    finally
+                    {
+                        g.Dispose();
+                        WinAPI.ReleaseDC(m.HWnd, hDC);
+                    }
                     break;
                 
                 case WinAPI.WM.WM_NCHITTEST:
                     // Anything not over a button or the border counts as client area. The buttons
                     // report HTOBJECT so mouse input over them arrives as non-client messages.
                     m.Result = new IntPtr( (int) WinAPI.HT.HTCLIENT );
-                    // lParam packs screen x and y into one value, which this Point constructor
-                    // splits.
-                    Point pt = PointToClient( new Point( m.LParam.ToInt32() ) );
+                    // lParam packs screen x and y into its low 32 bits, which this Point constructor
+                    // splits; in a 64-bit process ToInt32 would throw once y is negative.
+                    Point pt = PointToClient( new Point( (int)m.LParam.ToInt64() ) );
                     foreach (VirtualButton button in Buttons)
                     {
                         Rectangle rcButton = button.ClientRectangle;
@@ -414,7 +423,7 @@ namespace Pelravik.Windows.Forms
                     return;
                 
                 case WinAPI.WM.WM_NCMOUSEMOVE:
-                    pt = PointToClient ( new Point( m.LParam.ToInt32() ) );
+                    pt = PointToClient ( new Point( (int)m.LParam.ToInt64() ) );
                     foreach (VirtualButton button in Buttons)
                     {
                         Rectangle rcButton = button.ClientRectangle;
@@ -433,7 +442,7 @@ namespace Pelravik.Windows.Forms
                 case WinAPI.WM.WM_NCLBUTTONDOWN:
                 // A double-click counts as another press, so fast clicking steps once per click.
                 case WinAPI.WM.WM_NCLBUTTONDBLCLK:
-                    pt = PointToClient ( new Point( m.LParam.ToInt32() ) );
+                    pt = PointToClient ( new Point( (int)m.LParam.ToInt64() ) );
                     foreach (VirtualButton button in Buttons)
                     {
                         Rectangle rcButton = button.ClientRectangle;
@@ -447,7 +456,7 @@ namespace Pelravik.Windows.Forms
                     break;
 
                 case WinAPI.WM.WM_NCLBUTTONUP:
-                    pt = PointToClient(new Point(m.LParam.ToInt32()));
+                    pt = PointToClient(new Point((int)m.LParam.ToInt64()));
                     foreach (VirtualButton button in Buttons)
                     {
                         // Every button is released, even when the cursor moved off it, and that

@@ -44,6 +44,8 @@ namespace Pelravik.Windows.Forms
 					// unregister from previous virtual owner
 					if (m_Owner != null)
 					{
+						// The old owner repaints the area this control leaves.
+						VirtualInvalidate();
 						m_Owner.Unregister( this );
 					}
 
@@ -55,8 +57,7 @@ namespace Pelravik.Windows.Forms
 						m_Owner.Register( this );
 					}
 
-					// Asks the new owner to repaint this area; the old owner is not told about the
-					// area just vacated.
+					// Asks the new owner to repaint this area.
 					VirtualInvalidate();
 				}
 			}
@@ -107,6 +108,8 @@ namespace Pelravik.Windows.Forms
 			{
 				if (value != m_AreaRect.Width)
 				{
+					// The old area is repainted as well as the new one.
+					VirtualInvalidate();
 					m_AreaRect.Width = value;
 					VirtualInvalidate();
 				}
@@ -125,6 +128,7 @@ namespace Pelravik.Windows.Forms
 			{
 				if (value != m_AreaRect.Height)
 				{
+					VirtualInvalidate();
 					m_AreaRect.Height = value;
 					VirtualInvalidate();
 				}
@@ -143,7 +147,9 @@ namespace Pelravik.Windows.Forms
 			set
 			{
 				// Rectangle equality compares location and size, so only a real move or resize
-				// triggers a repaint.
+				// triggers a repaint, of the old area and then of the new one.
+				if (value != m_AreaRect)
+					VirtualInvalidate();
 				SetParameter<Rectangle>( ref m_AreaRect, value );
 			}
 			get
@@ -237,10 +243,10 @@ namespace Pelravik.Windows.Forms
 		#endregion
 
 		/// <summary>
-		/// Time of day only; a press before midnight and a release after it give a negative gap
-		/// that counts as a double click.
+		/// UTC date and time of the last release, so a later release never gives a negative gap,
+		/// whatever the day or the local clock.
 		/// </summary>
-		TimeSpan LastClickTime = new TimeSpan();
+		DateTime LastClickTime = DateTime.MinValue;
 		/// <summary>
 		/// Read once per instance, so later system setting changes are not seen.
 		/// </summary>
@@ -337,14 +343,14 @@ namespace Pelravik.Windows.Forms
 		/// </summary>
 		public virtual void VirtualOnMouseUp( MouseEventArgs e )
 		{
-			DateTime time = DateTime.Now;
+			DateTime time = DateTime.UtcNow;
 			// Any two releases within the system double-click time count, even if there was no
 			// press on this control in between. With a 500 ms setting, releases at 10.0 s and 10.4
 			// s make the second a double click.
-			bool doubleclick = time.TimeOfDay.Subtract(LastClickTime) <= DoubleClickTime;
+			bool doubleclick = time.Subtract(LastClickTime) <= DoubleClickTime;
 
 			// Each release restarts the timer, so a third quick release is another double click.
-			LastClickTime = DateTime.Now.TimeOfDay;
+			LastClickTime = time;
 			if( doubleclick )
 			{
 				VirtualOnDoubleClick( EventArgs.Empty );
@@ -431,8 +437,9 @@ namespace Pelravik.Windows.Forms
 				control.VirtualDraw( pe );
 			}
 
-			// restore the clip
+			// restore the clip; the Graphics keeps a copy, so the saved region is released
 			pe.Graphics.Clip = clip;
+			clip.Dispose();
 		}
 
 

@@ -61,6 +61,9 @@ namespace Pelravik.Windows.Forms
             g.DrawString(Text, Font, BruBorder, X + 1, Y + 1);
 
             g.DrawString(Text, Font, Bru, X, Y);
+
+            Bru.Dispose();
+            BruBorder.Dispose();
         }
 
         /// <summary>
@@ -85,6 +88,10 @@ namespace Pelravik.Windows.Forms
 
             g.DrawLine(penBorder, 1, Height - 2, Width - 2, Height - 2);
             g.DrawLine(penBorder, Width - 2, Height - 2, Width - 2, 1);
+
+            penBorder.Dispose();
+            penHi.Dispose();
+            penLo.Dispose();
         }
 
     }

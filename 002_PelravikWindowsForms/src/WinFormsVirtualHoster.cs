@@ -303,6 +303,8 @@ namespace Pelravik.Windows.Forms
 						control.VirtualDraw( pe );
 					}
 				}
+
+			base.OnPaint( e );
 		}
 
 		#endregion
