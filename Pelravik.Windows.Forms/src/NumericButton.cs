@@ -278,8 +278,7 @@ namespace Pelravik.Windows.Forms
             // whose value already equals the position also clears it.
             if (!m_bEditCanceled && m_dPos != (double)m_udEdit.Value)
             {
-                double dWas = (double)m_udEdit.Value;
-                InternalChangeValue(dWas);
+                InternalChangeValue((double)m_udEdit.Value);
 
                 // Re-syncs the drag step counter with the value typed in the editor.
                 SetSliderPosition(m_dPos);
@@ -416,7 +415,6 @@ namespace Pelravik.Windows.Forms
             if (ChangingEnabled)
             {
                 bool left = e.Button == MouseButtons.Left;
-                bool right = left;
                 // Only a left press hid the cursor.
                 if (left)
                     Cursor.Show();
@@ -430,7 +428,7 @@ namespace Pelravik.Windows.Forms
                     // click it returns to where it was pressed.
                     if (m_bSliding)
                         Cursor.Position = PointToScreen(new Point(Width / 2, Height / 2));
-                    else if (right)
+                    else
                         Cursor.Position = m_ptCursorWas;
 
                     m_bSliding = false;
@@ -541,36 +539,34 @@ namespace Pelravik.Windows.Forms
                     if ( abs > 2 )
                         m_totalPixels += Math.Sign(x_dif) * (int)Math.Pow(abs, m_fReactivePower);
 
-                    // Caps on the step counter, despite the names: the upper cap is Maximum /
-                    // Increment rounded up, the lower one Minimum / Increment rounded down. With
-                    // Minimum -3 and Increment 2 the lower cap is -2, giving -4, which Clamp then
-                    // raises to -3.
-                    int iMinTotalPixels = (int)Math.Ceiling(m_dMax / m_dIncrement);
-                    int iMaxTotalPixels = (int)Math.Floor(m_dMin / m_dIncrement);
+                    // Caps on the step counter: the upper cap is Maximum / Increment rounded up,
+                    // the lower one Minimum / Increment rounded down. With Minimum -3 and
+                    // Increment 2 the lower cap is -2, giving -4, which Clamp then raises to -3.
+                    int iMaxTotalPixels = (int)Math.Ceiling(m_dMax / m_dIncrement);
+                    int iMinTotalPixels = (int)Math.Floor(m_dMin / m_dIncrement);
 
-                    if (m_totalPixels > iMinTotalPixels)
-                        m_totalPixels = iMinTotalPixels;
-                    else if (m_totalPixels < iMaxTotalPixels)
+                    if (m_totalPixels > iMaxTotalPixels)
                         m_totalPixels = iMaxTotalPixels;
+                    else if (m_totalPixels < iMinTotalPixels)
+                        m_totalPixels = iMinTotalPixels;
 
                     slider_left = m_totalPixels;
                     NewPos = Clamp(m_totalPixels * m_dIncrement, m_dMin, m_dMax);
                     
                     InternalChangeValue(NewPos);
 
-                    int maxX = m_rWorkingArea.Width - 1;
                     int minX = m_rWorkingArea.Left;
-                    int MaxX = m_rWorkingArea.Left + maxX;
+                    int maxX = m_rWorkingArea.Left + m_rWorkingArea.Width - 1;
 					
                     // When the hidden cursor reaches an edge of the screen's working area it is
                     // moved to the opposite edge. m_lastX is reset to that spot first, so the jump
                     // is not counted as drag distance and dragging can go on without limit.
                     if (Cursor.Position.X <= minX)
                     {
-                        m_lastX = PointToClient(new Point(MaxX - 1, 0)).X;
-                        Cursor.Position = new Point(MaxX - 1, Cursor.Position.Y);
+                        m_lastX = PointToClient(new Point(maxX - 1, 0)).X;
+                        Cursor.Position = new Point(maxX - 1, Cursor.Position.Y);
                     }
-                    else if (Cursor.Position.X >= MaxX)
+                    else if (Cursor.Position.X >= maxX)
                     {
                         m_lastX = PointToClient(new Point(minX + 1, 0)).X;
                         Cursor.Position = new Point(minX + 1, Cursor.Position.Y);
