@@ -190,7 +190,6 @@ namespace Pelravik.Windows.Forms
 
         void SetTextFromValue()
         {
-            int CaretPosition = base.SelectionStart;
             // "f" plus the place count gives fixed-point text in the current culture, for example
             // "f2" turns 3 into "3.00".
             Text = m_Value.ToString("f" + m_DecimalPlaces.ToString());
@@ -332,18 +331,18 @@ namespace Pelravik.Windows.Forms
             // Stops each property change from repainting on its own; a single repaint follows if
             // anything was reset.
             NCInvalidateDisabled = true;
-            bool b = false;
-            foreach (NumericEdit.VirtualButton p in Buttons)
+            bool bReset = false;
+            foreach (NumericEdit.VirtualButton button in Buttons)
             {
-                if (p.Pushed || p.MouseOver)
+                if (button.Pushed || button.MouseOver)
                 {
-                    p.Pushed = false;
-                    p.MouseOver = false;
-                    b = true;
+                    button.Pushed = false;
+                    button.MouseOver = false;
+                    bReset = true;
                 }
             }
             NCInvalidateDisabled = false;
-            if (b)
+            if (bReset)
             {
                 invalidateNC();
             }
@@ -396,7 +395,7 @@ namespace Pelravik.Windows.Forms
                 case WinAPI.WM.WM_NCHITTEST:
                     // Anything not over a button or the border counts as client area. The buttons
                     // report HTOBJECT so mouse input over them arrives as non-client messages.
-                    m.Result = new IntPtr( (int) WinAPI.HT.HTCLIENT );
+                    m.Result = new IntPtr( WinAPI.HT.HTCLIENT );
                     // lParam packs screen x and y into its low 32 bits, which this Point constructor
                     // splits; in a 64-bit process ToInt32 would throw once y is negative.
                     Point pt = PointToClient( new Point( (int)m.LParam.ToInt64() ) );
@@ -405,7 +404,7 @@ namespace Pelravik.Windows.Forms
                         Rectangle rcButton = button.ClientRectangle;
                         if ( rcButton.Contains (pt) )
                         {
-                            m.Result = new IntPtr( (int)WinAPI.HT.HTOBJECT );
+                            m.Result = new IntPtr( WinAPI.HT.HTOBJECT );
                             TrackMouse();
                             return;
                         }
@@ -413,7 +412,7 @@ namespace Pelravik.Windows.Forms
                                  pt.Y >= Height - BorderOffset ||
                                  pt.X >= Width - BorderOffset)
                         {
-                            m.Result = new IntPtr( (int)WinAPI.HT.HTBORDER );
+                            m.Result = new IntPtr( WinAPI.HT.HTBORDER );
                             TrackMouse();
                             return;
                         }
