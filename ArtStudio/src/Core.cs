@@ -72,7 +72,10 @@ namespace ArtStudio
         public float x, y;
     }
 
-    public static unsafe class Module1
+    /// <summary>
+    /// The buffers of the core's strings.
+    /// </summary>
+    public static unsafe class NativeStrings
     {
         public static char* char_buffer(WString* String)
         {

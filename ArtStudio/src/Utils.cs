@@ -45,12 +45,12 @@ namespace ArtStudio
 
         unsafe public static string StdToStr(StdNative.WString* stdstr)
         {
-            return new String(Module1.char_buffer(stdstr));
+            return new String(NativeStrings.char_buffer(stdstr));
         }
 
         unsafe public static string StdToStrA(StdNative.AString* stdstr)
         {
-            return new String((sbyte*)Module1.char_bufferA(stdstr));
+            return new String((sbyte*)NativeStrings.char_bufferA(stdstr));
         }
     }
 }
