@@ -59,7 +59,7 @@ namespace ArtStudio
         {
             if (null != m_pImageRect)
             {
-                Core.delete((void*) m_pImageRect);
+                Core.delete(m_pImageRect);
                 m_pImageRect = null;
             }
 

@@ -285,22 +285,20 @@ namespace ArtStudio
         }
 
         /// <summary>
-        /// Each field is copied to a local, disposed, then set to null. A second Free, such as from
-        /// Dispose after ClearActions, therefore does nothing more.
+        /// Each field is disposed, then set to null. A second Free, such as from Dispose after
+        /// ClearActions, therefore does nothing more.
         /// </summary>
         override public void Free()
         {
-            NativeWideString nameOld = m_OldName;
-            if (null != nameOld)
+            if (null != m_OldName)
             {
-                nameOld.Dispose();
+                m_OldName.Dispose();
                 m_OldName = null;
             }
 
-            NativeWideString nameNew = m_NewName;
-            if (null != nameNew)
+            if (null != m_NewName)
             {
-                nameNew.Dispose();
+                m_NewName.Dispose();
                 m_NewName = null;
             }
         }
@@ -438,25 +436,22 @@ namespace ArtStudio
 
         override public void Free()
         {
-            NativeWideString layerName = m_LayerName;
-            if (null != layerName)
+            if (null != m_LayerName)
             {
-                layerName.Dispose();
+                m_LayerName.Dispose();
                 m_LayerName = null;
             }
 
-            NativeParamMap mapParams = m_mapParams;
-            if (null != mapParams)
+            if (null != m_mapParams)
             {
-                mapParams.Dispose();
+                m_mapParams.Dispose();
                 m_mapParams = null;
             }
 
             // Freeing this action deletes the stored mask file from disk, not just the reference.
-            FileInfo mask = m_MaskFile;
-            if (null != mask)
+            if (null != m_MaskFile)
             {
-                mask.Delete();
+                m_MaskFile.Delete();
                 m_MaskFile = null;
             }
         }
@@ -549,24 +544,21 @@ namespace ArtStudio
 
         public override void Free()
         {
-            NativeParamName name = m_pParamName;
-            if (null != name)
+            if (null != m_pParamName)
             {
-                name.Dispose();
+                m_pParamName.Dispose();
                 m_pParamName = null;
             }
 
-            sVector4_ptr vecOld = m_pVecOld;
-            if (null != vecOld)
+            if (null != m_pVecOld)
             {
-                vecOld.Dispose();
+                m_pVecOld.Dispose();
                 m_pVecOld = null;
             }
 
-            sVector4_ptr vecNew = m_pVecNew;
-            if (null != vecNew)
+            if (null != m_pVecNew)
             {
-                vecNew.Dispose();
+                m_pVecNew.Dispose();
                 m_pVecNew = null;
             }
         }
@@ -644,10 +636,9 @@ namespace ArtStudio
         /// </summary>
         public override void Free()
         {
-            FileInfo oldmask = m_OldMask;
-            if (null != oldmask)
+            if (null != m_OldMask)
             {
-                oldmask.Delete();
+                m_OldMask.Delete();
                 m_OldMask = null;
             }
         }
