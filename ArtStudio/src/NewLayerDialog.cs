@@ -88,12 +88,11 @@ namespace ArtStudio
 		/// <summary>
 		/// Release the designer components
 		/// </summary>
-		private void ReleaseUnmanagedResources()
+		private void ReleaseComponents()
 		{
-			System.ComponentModel.IContainer container = components;
-			if (container != null)
+			if (components != null)
 			{
-				container.Dispose();
+				components.Dispose();
 			}
 		}
         #endregion
@@ -237,9 +236,8 @@ namespace ArtStudio
 
         private void tvFilters_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            TreeView tv = tvFilters;
             // Top-level nodes never close the dialog; only nodes below them confirm a choice.
-            if (tv != null && tv.SelectedNode != null && tvFilters.SelectedNode.Level != 0)
+            if (tvFilters.SelectedNode != null && tvFilters.SelectedNode.Level != 0)
             {
                 // The result is set to OK before closing, so the caller sees the same result as
                 // with bnOk.
@@ -258,7 +256,7 @@ namespace ArtStudio
             {
                 try
                 {
-                    ReleaseUnmanagedResources();
+                    ReleaseComponents();
                 }
                 finally
                 {
