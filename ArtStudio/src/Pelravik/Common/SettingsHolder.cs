@@ -38,7 +38,7 @@ namespace Pelravik.Common
             return false;
         }
 
-        List<PropertyInfo> GetStoredPropetiesList()
+        List<PropertyInfo> GetStoredPropertiesList()
         {
             List<PropertyInfo> plist = new List<PropertyInfo>();
             PropertyInfo[] props = GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
@@ -86,7 +86,7 @@ namespace Pelravik.Common
                 doc.Load(m_strSettingsFile);
                 XmlNode root = doc.SelectSingleNode("config");
 
-                List<PropertyInfo> plist = GetStoredPropetiesList();
+                List<PropertyInfo> plist = GetStoredPropertiesList();
 
                 for (int i = 0; i < plist.Count; i++)
                 {
@@ -97,7 +97,7 @@ namespace Pelravik.Common
 
         void SaveProperties(XmlDocument doc, XmlElement root)
         {
-            List<PropertyInfo> plist = GetStoredPropetiesList();
+            List<PropertyInfo> plist = GetStoredPropertiesList();
 
             for (int i = 0; i < plist.Count; i++)
             {
