@@ -429,8 +429,7 @@ namespace Pelravik.Windows.Forms
 			// The clip is saved and put back so that siblings drawn later see the caller's state.
 			// Children draw at their AbsoluteRect, which is in host coordinates already.
 			Region clip = pe.Graphics.Clip;
-			Rectangle r = AbsoluteRect;
-			pe.Graphics.SetClip( r );
+			pe.Graphics.SetClip( AbsoluteRect );
 
 			foreach (IVirtualHosterControl control in m_Controls)
 			{
