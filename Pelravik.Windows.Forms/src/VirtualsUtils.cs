@@ -6,8 +6,8 @@ namespace Pelravik.Windows.Forms
     public static class VirtualsUtils
     {
         /// <summary>
-        /// Compares against max first, so if min exceeds max the result is min for values above max
-        /// only when they are below min too.
+        /// Compares against max first, so if min exceeds max, values above max give max and all
+        /// others give min.
         /// </summary>
         public static T Clamp<T>(T val, T min, T max) where T : IComparable
         {
