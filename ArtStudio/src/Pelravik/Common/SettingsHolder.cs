@@ -30,8 +30,7 @@ namespace Pelravik.Common
             // Inherited attributes count too.
             foreach (object attr in pi.GetCustomAttributes(true))
             {
-                StorePropertyAttribute spa = attr as StorePropertyAttribute;
-                if (spa != null)
+                if (attr is StorePropertyAttribute)
                     return true;
             }
 
