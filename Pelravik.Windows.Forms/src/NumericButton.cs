@@ -594,11 +594,9 @@ namespace Pelravik.Windows.Forms
             int offs = m_udEdit.Visible || !Enabled ? 0 : m_BaseHeight;
             int Y = Height - offs; // lowerY
 
-            Bitmap BackgroundBitmap;
             if (Enabled)
             {
-                BackgroundBitmap = (m_bSliding) ? m_BackPressed : m_BackNormal;
-                pe.Graphics.DrawImageUnscaled(BackgroundBitmap, 1, 1);
+                pe.Graphics.DrawImageUnscaled((m_bSliding) ? m_BackPressed : m_BackNormal, 1, 1);
             }
             else
                 using (SolidBrush FillBrush = new SolidBrush(CurrentColors.ColorFill))
